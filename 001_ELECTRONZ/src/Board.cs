@@ -177,8 +177,8 @@ namespace ELECTRONZ
                     int counter = 0;
                     // Left and upper neighbours are already built, so their style can be read;
                     // right and lower ones are only known as characters.
-                    if (i > 0 && cells[i - 1, j].cellStyle != Cell.Styles.None) counter++;
-                    if (j > 0 && cells[i, j - 1].cellStyle != Cell.Styles.None) counter++;
+                    if (i > 0 && cells[i - 1, j].cellStyle != Cell.Styles.Block) counter++;
+                    if (j > 0 && cells[i, j - 1].cellStyle != Cell.Styles.Block) counter++;
                     // Only "B" closes a side here; a black hole still counts as an open neighbour.
                     if (i < width - 1 && ((char)boardInts[j * width + i + 1]).ToString().ToUpper() != "B") counter++;
                     if (j < height - 1 && ((char)boardInts[(j + 1) * width + i]).ToString().ToUpper() != "B") counter++;

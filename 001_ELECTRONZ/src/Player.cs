@@ -116,13 +116,13 @@ namespace ELECTRONZ
             Tools.Sprites.TextureManager textureManager = Tools.Sprites.TextureManager.textureManager;
             textureManager.LoadGroup("Player");
             // Sprites start fully transparent and fade in through their tint alpha.
-            sprites[0] = new Tools.Sprites.ManagedSprite(textureManager.GetTexture("GamePad_" + GameColors.GetColorName(Color)), Position, Tools.Sprites.ManagedSprite.Alignment.CENTER, new Color(Color.White, 0));
+            sprites[0] = new Tools.Sprites.ManagedSprite(textureManager.GetTexture("GamePad_" + GameColors.GetColorName(Color)), Position, Tools.Sprites.ManagedSprite.Alignment.Center, new Color(Color.White, 0));
             sprites[1] = new Tools.Sprites.ManagedSprite(textureManager.GetTexture("ScoreBox"),
-            new Vector2(Position.X, Position.Y - 25), Tools.Sprites.ManagedSprite.Alignment.TOP_LEFT, new Color(Color, 0));
+            new Vector2(Position.X, Position.Y - 25), Tools.Sprites.ManagedSprite.Alignment.TopLeft, new Color(Color, 0));
             if (Controller != null)
             {
                 // PlayerIndex is zero-based; the badge texture is named 1 to 4.
-                sprites[2] = new Tools.Sprites.ManagedSprite(textureManager.GetTexture((int)Controller.PlayerIndex.Value + 1 + ""), new Vector2(Position.X, Position.Y - 40), Tools.Sprites.ManagedSprite.Alignment.CENTER, new Color(Color, 0));
+                sprites[2] = new Tools.Sprites.ManagedSprite(textureManager.GetTexture((int)Controller.PlayerIndex.Value + 1 + ""), new Vector2(Position.X, Position.Y - 40), Tools.Sprites.ManagedSprite.Alignment.Center, new Color(Color, 0));
             }
         }
         public override void Draw(GameTime gameTime)
