@@ -1,0 +1,1 @@
+// Placeholder for the glow shader; its parameters come from Tools.Effects.GlowingEffect.
