@@ -1,0 +1,1 @@
+// Placeholder for the animation shader; its parameters come from Tools.Effects.AnimationEffect.
