@@ -685,6 +685,7 @@ namespace ELECTRONZ
                             // Leaving the trial board limit screen forces a board that the trial
                             // allows.
                             board.SelectBoard(Board.BoardNames.Block_Cross);
+                            BoardInfo.texture = MySprites.TextureManager.textureManager.GetTexture("Infos_" + board.boardName + "_" + language);
                         }
                         break;
                     #endregion
