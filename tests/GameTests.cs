@@ -94,7 +94,7 @@ namespace Tests {
         [Fact]
         public void PlayBurstsCapturesAndEndsInGameOverForTheWinner() {
             string output = Play(ToGame + "One A\nwait 5\nscreen\nTwo A\nwait 5\nTwo LeftThumbstickRight\nwait 1\nTwo A\nwait 5\n"
-                                 + "screen\nOne A\nwait 100\nscreen\nTwo A\nwait 100\nscreen\n");
+                                 + "screen\nOne A\nwait 150\nscreen\nTwo A\nwait 100\nscreen\n");
             var screens = Screens(output);
             Assert.Contains("cue ElectronZGame play", output);
             Assert.Contains("mesh Model/Ball/Sphere at -25.00,15.00,0.00 colour 1.00,0.98,0.98 alpha 0.75", screens[0]);
