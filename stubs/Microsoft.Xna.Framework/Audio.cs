@@ -5,7 +5,7 @@ using System.IO;
 using Microsoft.Xna.Framework.Content;
 
 namespace Microsoft.Xna.Framework.Audio {
-    public enum AudioStopOptions { AsAuthored, Immediate }
+    public enum AudioStopOptions { AsAuthored }
 
     public class AudioEngine {
         public AudioEngine(string settingsFile) { Open(settingsFile); }

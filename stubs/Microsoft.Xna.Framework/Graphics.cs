@@ -3,7 +3,7 @@
 using System;
 
 namespace Microsoft.Xna.Framework.Graphics {
-    public enum FillMode { Point, WireFrame, Solid }
+    public enum FillMode { Point, Solid }
     public enum PrimitiveType { PointList }
     public enum BufferUsage { None }
     public enum SpriteBlendMode { AlphaBlend }
@@ -46,9 +46,7 @@ namespace Microsoft.Xna.Framework.Graphics {
     }
 
     public struct VertexPositionColor {
-        public Vector3 Position;
-        public Color Color;
-        public VertexPositionColor(Vector3 position, Color color) { Position = position; Color = color; }
+        public VertexPositionColor(Vector3 position, Color color) { }
         public static readonly VertexElement[] VertexElements = new VertexElement[2];
         public const int SizeInBytes = 16;
     }
