@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using ELECTRONZ;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using static Tests.GameRun;
 
