@@ -1,5 +1,6 @@
 // Stand-in for the XNA Framework 3.1's XACT audio: the engine and bank files only need to exist;
-// a cue keeps its state, does not end by itself, and prints "cue <name> <change>" on each change.
+// a cue keeps its state, does not end by itself, and prints "cue <name> <change>" on each change;
+// as in XNA, a paused cue is still playing.
 using System;
 using System.IO;
 using Microsoft.Xna.Framework.Content;
@@ -30,7 +31,7 @@ namespace Microsoft.Xna.Framework.Audio {
         internal Cue(string name) { Name = name; }
         public string Name { get; private set; }
         public bool IsPrepared { get { return state == State.Prepared; } }
-        public bool IsPlaying { get { return state == State.Playing; } }
+        public bool IsPlaying { get { return state == State.Playing || state == State.Paused; } }
         public bool IsPaused { get { return state == State.Paused; } }
         public bool IsStopped { get { return state == State.Stopped; } }
 
