@@ -952,6 +952,7 @@ namespace ELECTRONZ
                 try { spriteBatch.Begin(); }
                 catch (Exception) { }
                 spriteBatch.DrawString(scoreFont, message, new Vector2(GraphicsDevice.Viewport.TitleSafeArea.Left, GraphicsDevice.Viewport.TitleSafeArea.Center.Y), Color.DarkRed);
+                spriteBatch.End();
                 GraphicsDevice.Present();
                 for (int i = 0; i < 10000; i++) ;
             }

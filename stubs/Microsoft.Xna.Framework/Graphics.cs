@@ -1,6 +1,7 @@
 // Stand-in for the XNA Framework 3.1's graphics device: nothing is rendered; each draw is written
-// down for the "screen" command.
+// down for the "screen" command, a sprite batch's draws at its End.
 using System;
+using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Graphics {
     public enum FillMode { Point, Solid }
@@ -76,6 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics {
 
     public class SpriteBatch {
         private bool begun;
+        private readonly List<string> batch = new List<string>();
         public SpriteBatch(GraphicsDevice graphicsDevice) { }
 
         public void Begin() { Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None); }
@@ -85,6 +87,8 @@ namespace Microsoft.Xna.Framework.Graphics {
         }
         public void End() {
             Check();
+            foreach (string line in batch) Display.Add(line);
+            batch.Clear();
             begun = false;
         }
 
@@ -100,7 +104,7 @@ namespace Microsoft.Xna.Framework.Graphics {
         }
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color) {
             Check();
-            Display.Add("text \"" + text.Replace("\n", "\\n") + "\" at " + Display.Numbers(position.X, position.Y)
+            batch.Add("text \"" + text.Replace("\n", "\\n") + "\" at " + Display.Numbers(position.X, position.Y)
                         + " colour " + Display.Colour(color));
         }
 
@@ -108,7 +112,7 @@ namespace Microsoft.Xna.Framework.Graphics {
             Check();
             string line = "sprite " + texture.AssetName + " at " + Display.Numbers(topLeft.X, topLeft.Y) + " colour " + Display.Colour(color);
             if (Display.ActiveEffect != null) line += " effect" + Display.ActiveEffect.Parameters;
-            Display.Add(line);
+            batch.Add(line);
         }
         private void Check() {
             if (!begun) throw new InvalidOperationException("Begin must be called before End, Draw and DrawString.");
