@@ -110,11 +110,12 @@ namespace Tests {
 
         [Fact]
         public void PauseResumesOnAAndEndsTheGameOnB() {
-            string output = Play(ToGame + "One Start\nwait 100\nscreen\nOne A\nwait 100\nscreen\nOne Back\nwait 100\nOne B\nwait 100\nscreen\n");
+            string output = Play(ToGame + "One Start\nwait 100\nscreen\nOne A\nwait 100\nscreen\nOne Back\nwait 100\nOne B\nwait 100\nscreen\n" + ToGame);
             var screens = Screens(output);
             Assert.Single(Draws(screens[0], "Screens/Pause"));
             InOrder(output, "cue ElectronZGame pause", "cue GameOver play", "cue ElectronZGame resume", "cue GameOver stop",
-                    "cue ElectronZGame pause", "cue GameOver play", "cue GameOver stop", "cue ElectronZMenu play");
+                    "cue ElectronZGame pause", "cue GameOver play", "cue ElectronZGame stop", "cue GameOver stop", "cue ElectronZMenu play",
+                    "cue ElectronZGame play");
             Assert.Empty(Draws(screens[1], "Screens/Pause"));
             Assert.Equal(24, screens[1].Count(line => line.StartsWith("mesh Model/Cell/CellFrame ")));
             Assert.Single(Draws(screens[2], "Screens/Title"));
