@@ -24,9 +24,10 @@ namespace Tests {
 
         [Fact]
         public void XSwapsEveryScreenToFrenchAndBackAndAFrenchSystemStartsInFrench() {
-            var screens = Screens(Play("wait 60\nThree X\nwait 1\nscreen\nOne A\nwait 100\nscreen\n"));
+            var screens = Screens(Play("wait 60\nThree X\nwait 1\nscreen\nOne A\nwait 100\nscreen\nOne A\nwait 160\nOne A\nwait 70\nTwo A\nwait 100\nscreen\n"));
             Assert.Single(Draws(screens[0], "Screens/Start_Fr_XBOX"));
             Assert.Single(Draws(screens[1], "Screens/HowMany_Fr"));
+            Assert.Single(Draws(screens[2], "Boards/Infos_Small_Fr"));
             screens = Screens(Play("wait 60\nscreen\nTwo X\nwait 1\nscreen\n", "fr_FR.UTF-8"));
             Assert.Single(Draws(screens[0], "Screens/Start_Fr_XBOX"));
             Assert.Single(Draws(screens[1], "Screens/Start_Eng_XBOX"));

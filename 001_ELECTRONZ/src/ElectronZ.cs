@@ -367,6 +367,7 @@ namespace ELECTRONZ
                             string newName = sprite.texture.name.Replace("_" + language.ToString(), "_" + newLanguage.ToString());
                             sprite.texture = MySprites.TextureManager.textureManager.GetTexture(newName);
                         }
+                BoardInfo.texture = MySprites.TextureManager.textureManager.GetTexture("Infos_" + board.boardName + "_" + newLanguage);
                 language = newLanguage;
             }
         }
