@@ -212,7 +212,7 @@ namespace Tests {
                          + "sprite Strip at 368.00,236.00 colour 255,255,255,128\n", output);
             Assert.Equal(new Rectangle(415, 285, 450, 150), centre.bounding);
             Assert.Equal(new Rectangle(20, 60, 80, 80), right.bounding);
-            Assert.Equal(new Rectangle(272, 236, 64, 64), animated.bounding);
+            Assert.Equal(new Rectangle(368, 236, 64, 64), animated.bounding);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the XNA Framework 3.1's graphics device: nothing is rendered; each draw is written
-// down for the "screen" command, a sprite batch's draws at its End.
+// down for the "screen" command, an immediate sprite batch's draws at once, through the effect pass
+// then begun, and a deferred one's at its End, with its own shader.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +9,7 @@ namespace Microsoft.Xna.Framework.Graphics {
     public enum PrimitiveType { PointList }
     public enum BufferUsage { None }
     public enum SpriteBlendMode { AlphaBlend }
-    public enum SpriteSortMode { Deferred }
+    public enum SpriteSortMode { Deferred, Immediate }
     public enum SaveStateMode { None }
     public enum SpriteEffects { None }
 
@@ -76,7 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics {
     }
 
     public class SpriteBatch {
-        private bool begun;
+        private bool begun, immediate;
         private readonly List<string> batch = new List<string>();
         public SpriteBatch(GraphicsDevice graphicsDevice) { }
 
@@ -84,6 +85,7 @@ namespace Microsoft.Xna.Framework.Graphics {
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode) {
             if (begun) throw new InvalidOperationException("Begin cannot be called again until End has been called.");
             begun = true;
+            immediate = sortMode == SpriteSortMode.Immediate;
         }
         public void End() {
             Check();
@@ -104,15 +106,19 @@ namespace Microsoft.Xna.Framework.Graphics {
         }
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color) {
             Check();
-            batch.Add("text \"" + text.Replace("\n", "\\n") + "\" at " + Display.Numbers(position.X, position.Y)
-                        + " colour " + Display.Colour(color));
+            Queue("text \"" + text.Replace("\n", "\\n") + "\" at " + Display.Numbers(position.X, position.Y)
+                  + " colour " + Display.Colour(color));
         }
 
         private void Add(Texture2D texture, Vector2 topLeft, Color color) {
             Check();
             string line = "sprite " + texture.AssetName + " at " + Display.Numbers(topLeft.X, topLeft.Y) + " colour " + Display.Colour(color);
-            if (Display.ActiveEffect != null) line += " effect" + Display.ActiveEffect.Parameters;
-            batch.Add(line);
+            if (immediate && Display.ActiveEffect != null) line += " effect" + Display.ActiveEffect.Parameters;
+            Queue(line);
+        }
+        private void Queue(string line) {
+            if (immediate) Display.Add(line);
+            else batch.Add(line);
         }
         private void Check() {
             if (!begun) throw new InvalidOperationException("Begin must be called before End, Draw and DrawString.");

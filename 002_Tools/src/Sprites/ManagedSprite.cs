@@ -127,9 +127,9 @@ namespace Tools.Sprites {
                     spriteBatch.End();
                 }
                 else {
-                    // The shader pass is begun after the batch begins and ended after the batch
-                    // ends, so the deferred draw happens while the pass is active.
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    // An immediate batch draws at once, through the shader pass begun after it; a
+                    // deferred one would draw at its End with its own shader.
+                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     spriteEffect.Begin(gameTime);
                     spriteBatch.Draw(tex, Position, null, new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
                                      0f, origin, scale, SpriteEffects.None, 1f);
@@ -170,7 +170,7 @@ namespace Tools.Sprites {
         public override Rectangle bounding {
             get {
                 return new Rectangle(
-                          (int)(Position.X - origin.X * scale), (int)(Position.Y - origin.Y * scale),
+                          (int)(Position.X - origin.X * Height / Texture.Width), (int)(Position.Y - origin.Y * scale),
                           (int)Height, (int)Height
                        );
             }
@@ -188,7 +188,7 @@ namespace Tools.Sprites {
                     spriteBatch.End();
                 }
                 else {
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     spriteEffect.Begin(gameTime);
                     spriteBatch.Draw(tex, new Rectangle((int)Position.X, (int)Position.Y, (int)Height, (int)Height), null,
                                      new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
