@@ -54,11 +54,12 @@ namespace Tests {
             Controller pad = new Controller(game, new List<ControllerAction> {
                 new ControllerAction("Jump", Buttons.A, null), new ControllerAction("Run", Buttons.LeftThumbstickRight, null),
                 new ControllerAction("Brake", Buttons.LeftTrigger, null) }, PlayerIndex.One);
-            game.Record = () => ToolsGame.Invariant($"{pad.IsPressed("Jump")} {pad.IsHold("Jump")} {pad.IsReleased("Jump")} {pad.PressTime("Jump"):0.0} {pad.IdleTime("Jump"):0.0} {pad.PressPower("Run")} {pad.PressPower("Brake")}");
+            game.Record = () => ToolsGame.Invariant($"{pad.IsPressed("Jump")} {pad.IsHold("Jump")} {pad.IsReleased("Jump")} {pad.PressTime("Jump"):0.0} {pad.IdleTime("Jump"):0.0} {pad.PressPower("Jump"):0.000} {pad.PressPower("Run")} {pad.PressPower("Brake")}");
             game.Play("One A\nOne A\nwait 1\nOne LeftThumbstickRight\nTwo A\nOne LeftTrigger\n");
+            // A held pad button ramps its power as a key does.
             Assert.Equal(new[] {
-                "True True False 0.0 0.0 0 0", "False True False 16.7 0.0 0 0", "False False True 16.7 0.0 0 0",
-                "False False False 16.7 16.7 1 0", "False False False 16.7 33.3 0 0", "False False False 16.7 50.0 0 1" }, game.frames);
+                "True True False 0.0 0.0 0.022 0 0", "False True False 16.7 0.0 0.044 0 0", "False False True 16.7 0.0 0.022 0 0",
+                "False False False 16.7 16.7 0.000 1 0", "False False False 16.7 33.3 0.000 0 0", "False False False 16.7 50.0 0.000 0 1" }, game.frames);
         }
 
         [Fact]
@@ -156,10 +157,32 @@ namespace Tests {
         }
 
         [Fact]
-        public void AScreenManagerWithNothingStackedIsAnError() {
+        public void SwitchingAwayFromAScreenLeavesTheCoveredOneUnderItCovered() {
+            ToolsGame game = new ToolsGame();
+            ScreenManager manager = game.screenManager;
+            Screen a = new Screen("A"), b = new Screen("B"), c = new Screen("C");
+            manager.ShowScreen(a);
+            game.Record = () => {
+                switch (game.frames.Count) {
+                    case 50: manager.ShowScreen(b); break;
+                    case 150: manager.SwitchScreens(c); break;
+                }
+                return Fades(manager, a, b, c);
+            };
+            game.Play("wait 300\n");
+            Assert.Equal("C C Covered 0.00 Leaving 0.00 Visible 1.00", game.frames.Last());
+        }
+
+        [Fact]
+        public void AScreenManagerWithNothingStackedIsAnErrorUnlessToldNotToExit() {
             ToolsGame game = new ToolsGame();
             Exception error = Assert.Throws<Exception>(() => game.Play("wait 1\n"));
             Assert.StartsWith("Hey Buddy", error.Message);
+
+            // Told not to exit, it runs over an empty stack.
+            game = new ToolsGame();
+            game.screenManager.ExitGameWhenEmpty = false;
+            Assert.Equal("", game.Play("wait 2\nscreen\n"));
         }
 
         [Fact]

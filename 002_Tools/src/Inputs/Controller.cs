@@ -121,7 +121,6 @@ namespace Tools.Inputs {
                         action.PressPower = buttonName.StartsWith("Left") ? 
                                 curGamePadState.Triggers.Left : curGamePadState.Triggers.Right;
                     }
-                    else action.PressPower = 0f;
 
                 }
                 #endregion
@@ -153,8 +152,7 @@ namespace Tools.Inputs {
                 // e.g. with the 750 ms delay a 16 ms frame adds about 0.021. Sticks and triggers
                 // keep their analog value.
                 if ((!playerIndex.HasValue || !curGamePadState.IsConnected)
-                    || ((!action.button.HasValue || curGamePadState.IsButtonUp((Buttons)action.button)) &&
-                        !buttonName.Contains("Thumbstick") && !buttonName.Contains("Trigger"))
+                    || (!buttonName.Contains("Thumbstick") && !buttonName.Contains("Trigger"))
                    ) {
                     if (HoldInput) action.PressPower += (float)gameTime.ElapsedGameTime.TotalMilliseconds / DigitalButtonFadeDelay;
                     else action.PressPower -= (float)gameTime.ElapsedGameTime.TotalMilliseconds / DigitalButtonFadeDelay;

@@ -84,6 +84,10 @@ namespace Tools.Screens
                     else
                         Game.Exit();
                 }
+                else if (ScreenStack == null)
+                {
+                    ScreenStack = new List<Screen>();
+                }
             }
             // Fading
             int ptr_CurrentScreenFading = -1;
@@ -136,9 +140,11 @@ namespace Tools.Screens
                     {
                         if (aboutToFade.fadingEffect == FadeEffect.Leaving)
                         {
-                            // The screen below is revived with FadeIn unless it is leaving too, so
-                            // a cleared stack keeps emptying top-down without reviving anything.
-                            if (ptr_CurrentScreenFading > 0 && ScreenStack[ptr_CurrentScreenFading - 1].fadingEffect != FadeEffect.Leaving)
+                            // When the top screen leaves, the screen below is revived with FadeIn
+                            // unless it is leaving too, so a cleared stack keeps emptying top-down
+                            // without reviving anything, and a screen under a switched one stays
+                            // covered.
+                            if (ptr_CurrentScreenFading > 0 && ptr_CurrentScreenFading == ScreenStack.Count - 1 && ScreenStack[ptr_CurrentScreenFading - 1].fadingEffect != FadeEffect.Leaving)
                             {
                                 ScreenStack[ptr_CurrentScreenFading - 1].fadingEffect = FadeEffect.FadeIn;
                             }
@@ -198,7 +204,7 @@ namespace Tools.Screens
 
         public string TopScreen
         {
-            get { return ScreenStack.Count > 0 ? ScreenStack.Last().Name : ""; }
+            get { return ScreenStack != null && ScreenStack.Count > 0 ? ScreenStack.Last().Name : ""; }
         }
 
         public void StackScreen(Screen[] screens)
