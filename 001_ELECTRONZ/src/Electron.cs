@@ -40,6 +40,8 @@ namespace ELECTRONZ
         private float scale;
         private Matrix modification;
         private float blowingSpeed;
+        // One generator for every throw, so electrons thrown in the same frame get their own speeds.
+        private static Random r = new Random();
 
         public Electron(Game game, Color color) : base(game)
         {
@@ -182,7 +184,6 @@ namespace ELECTRONZ
             this.to = to;
             // The pivot is the midpoint between the two cells, at Z = 0.
             pivotPoint = new Vector3(position.X + (to.position.X - position.X) / 2, position.Y + (to.position.Y - position.Y) / 2, 0);
-            Random r = new Random();
             // ascensionToPivot is a whole number from 2 to 7. Odd values shorten the divisor and
             // even values lengthen it. Example: 3 gives pi / 22, 4 gives pi / 29.
             float ascensionToPivot = (float)Math.Round(r.NextDouble() * 5) + 2;

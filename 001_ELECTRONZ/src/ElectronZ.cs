@@ -441,12 +441,12 @@ namespace ELECTRONZ
                                     notLostPlayer.Add(player);
                             }
                             // With fewer than two players still holding electrons or still to
-                            // play, the game ends. CurrentPlayer, who just moved, is shown as the
-                            // winner's colour.
+                            // play, the game ends, shown in the colour of the one left; with none
+                            // left, in that of CurrentPlayer, who just moved.
                             if (notLostPlayer.Count < 2)
                             {
                                 screenManager.ShowScreen("GameOver");
-                                screenManager.GetScreen("GameOver").sprites[0].tintColor = Player.CurrentPlayer.Color;
+                                screenManager.GetScreen("GameOver").sprites[0].tintColor = notLostPlayer.Count == 1 ? notLostPlayer[0].Color : Player.CurrentPlayer.Color;
                                 soundTrack.StopCue(ref soundTrack.GameMusic);
                                 soundTrack.PlayCue(ref soundTrack.GameOver);
                             }

@@ -65,7 +65,7 @@ namespace ELECTRONZ
                     if (sprite == null) continue;
                     // The score box and the pad number take the full new colour. The other sprites
                     // keep their colour and take only the new alpha.
-                    if (sprite.Name == "ScoreBox" || (Controller != null && sprite.Name == Controller.PlayerIndex + ""))
+                    if (sprite.Name == "ScoreBox" || (Controller != null && sprite.Name == (int)Controller.PlayerIndex.Value + 1 + ""))
                         sprite.tintColor = value;
                     else
                         sprite.tintColor = new Color(sprite.tintColor, (byte)value.A);
