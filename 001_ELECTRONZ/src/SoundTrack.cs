@@ -32,6 +32,9 @@ namespace ELECTRONZ
             if (disposing)
             {
                 Game.Components.Remove(this);
+                soundBank.Dispose();
+                waveBank.Dispose();
+                audioEngine.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -15,6 +15,7 @@ namespace ELECTRONZ
         {
             if (disposing) {
                 Game.Components.Remove(this);
+                if (vertexBuffer != null) vertexBuffer.Dispose();
             }
             
             base.Dispose(disposing);
@@ -42,7 +43,8 @@ namespace ELECTRONZ
                  stars.Add(CreateNewStar(r, maxDistance, minDistance));
              }
              // The buffer is rebuilt on every Reset, so its size always matches the current star
-             // list.
+             // list; the previous one is released.
+             if (vertexBuffer != null) vertexBuffer.Dispose();
              vertexBuffer = new VertexBuffer(GraphicsDevice, typeof(VertexPositionColor), stars.Count, BufferUsage.None);
              vertexBuffer.SetData<VertexPositionColor>(stars.ToArray());
          }

@@ -14,15 +14,18 @@ namespace Microsoft.Xna.Framework.Audio {
             if (!File.Exists(ContentManager.Resolve(file))) throw new FileNotFoundException("Audio file not found: " + file);
         }
         public void Update() { }
+        public void Dispose() { }
     }
 
     public class WaveBank {
         public WaveBank(AudioEngine audioEngine, string waveBankFilename) { AudioEngine.Open(waveBankFilename); }
+        public void Dispose() { }
     }
 
     public class SoundBank {
         public SoundBank(AudioEngine audioEngine, string filename) { AudioEngine.Open(filename); }
         public Cue GetCue(string name) { return new Cue(name); }
+        public void Dispose() { }
     }
 
     public class Cue {

@@ -56,6 +56,7 @@ namespace Microsoft.Xna.Framework.Graphics {
     public class VertexBuffer {
         public VertexBuffer(GraphicsDevice graphicsDevice, Type vertexType, int elementCount, BufferUsage usage) { }
         public void SetData<T>(T[] data) { }
+        public void Dispose() { }
     }
 
     public class Texture2D {
