@@ -82,12 +82,12 @@ namespace ELECTRONZ
                     // the turn.
                     if (Player.CurrentPlayer.Controller != player2.Controller)
                     {
-                        player2.Controller.AddForce(20, 0, 0.4f);
+                        player2.Controller.AddForce(ElectronZ.LLF_ElectronLost, ElectronZ.RHF_ElectronLost, ElectronZ.ABS_ElectronLost);
                     }
                     player2.score -= electrons.Count;
                     if (player2.score <= 0 && player2.Controller != Player.CurrentPlayer.Controller)
                     {
-                        player2.Controller.AddForce(10, 10, 0.05f);
+                        player2.Controller.AddForce(ElectronZ.LLF_YouDied, ElectronZ.RHF_YouDied, ElectronZ.ABS_YouDied);
                     }
                 }
                 Player player1 = Player.GetPlayer(e.color);
@@ -112,7 +112,7 @@ namespace ELECTRONZ
                 Explode();
                 // Assumes the thrower's colour belongs to a registered player; GetPlayer returning
                 // null would throw here.
-                Player.GetPlayer(e.color).Controller.AddForce(0, 20, 0.4f);
+                Player.GetPlayer(e.color).Controller.AddForce(ElectronZ.LLF_ElectronPop, ElectronZ.RHF_ElectronPop, ElectronZ.ABS_ElectronPop);
                 ElectronZ.soundTrack.PlayCue(ref ElectronZ.soundTrack.pop);
             }
         }
