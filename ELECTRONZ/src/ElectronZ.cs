@@ -308,7 +308,7 @@ namespace ELECTRONZ
             MySprites.ManagedSprite PressToValidate = new MySprites.ManagedSprite(tm.GetTexture("Press_A_" + language.ToString()), new Vector2(titleSafeArea.Left, center.Y), MySprites.ManagedSprite.Alignment.Left, fullGlowingEffect, new Color(Color.White, (byte)0));
             // The validate prompt starts invisible. The colour-select logic fades it in and out
             // through its alpha.
-            PressToValidate.tintColor.A = (byte)0;
+            PressToValidate.tintColor.A = 0;
             screenManager.Screens.Add(new MyScreen.Screen("ColorSelect", false, new List<MySprites.ManagedSprite>() { ColorSelectSprite, PressToValidate }));
             #endregion
 
@@ -510,8 +510,7 @@ namespace ELECTRONZ
                                     // The first placement turns the -1 "not played yet" marker
                                     // into a real count of 1.
                                     Player.CurrentPlayer.score = Player.CurrentPlayer.score == -1 ? 1 : Player.CurrentPlayer.score + 1;
-                                    Cell newCell = Board.SelectedCell.Value;
-                                    newCell.ReceiveElectron(new Electron(Game, Player.CurrentPlayer.Color));
+                                    CurrentCell.ReceiveElectron(new Electron(Game, Player.CurrentPlayer.Color));
                                     Player.PlayerDidPlay = true;
                                     Player.CurrentPlayer.boardPosition = new Point(CurrentCell.X, CurrentCell.Y);
                                     // Clearing the selection makes the next player's turn pick its
@@ -555,7 +554,7 @@ namespace ELECTRONZ
                             }
                         }
                         if (gameTime.TotalGameTime.Seconds % 15 == 7)
-                            screenManager.GetScreen("Welcome").sprites[0].tintColor.A = (byte)255;
+                            screenManager.GetScreen("Welcome").sprites[0].tintColor.A = 255;
 
                         foreach (MyController.Controller controller in controllers)
                         {
@@ -712,7 +711,7 @@ namespace ELECTRONZ
                                 // The colour-select screen is the top screen here, so this writes
                                 // to the same sprite as ActiveScreen.sprites[1] and pins it to
                                 // fully opaque.
-                                screenManager.GetScreen(screenManager.TopScreen).sprites[1].tintColor.A = (byte)255;
+                                screenManager.GetScreen(screenManager.TopScreen).sprites[1].tintColor.A = 255;
                                 if ( mainController.IsPressed("Cancel") || mainController.IsPressed("Back") )
                                 {
                                     screenManager.LeaveScreen();
@@ -726,7 +725,7 @@ namespace ELECTRONZ
                                             controller.AddForce(LLF_YouWillBeThisColor, RHF_YouWillBeThisColor, ABS_YouWillBeThisColor);
                                             // Dropping alpha to 0 here hands control to the
                                             // fade-out branch below on the next frame.
-                                            screenManager.GetScreen(screenManager.TopScreen).sprites[1].tintColor.A = (byte)0;
+                                            screenManager.GetScreen(screenManager.TopScreen).sprites[1].tintColor.A = 0;
                                         }
                                     }
                             }
@@ -892,8 +891,7 @@ namespace ELECTRONZ
 
         private bool SelectCell(int x, int y)
         {
-            Cell cell = board.cells[x, y];
-            Board.SelectedCell = cell;
+            Board.SelectedCell = board.cells[x, y];
             return true;
         }
 
@@ -931,7 +929,7 @@ namespace ELECTRONZ
 
                 // The board glows on both the board-select and game screens, so their alphas are
                 // added together.
-                Board.BoardAlpha = screenManager.GetScreen("Board").Alpha + screenManager.GetScreen("Game").Alpha; ; //Canal Alpha Of Glowing Board
+                Board.BoardAlpha = screenManager.GetScreen("Board").Alpha + screenManager.GetScreen("Game").Alpha; //Canal Alpha Of Glowing Board
                 board.Visible = screenManager.GetScreen("Board").Alpha > 0 || screenManager.GetScreen("Game").Alpha > 0;
                 BoardInfo.ScreenAlpha = screenManager.GetScreen("Board").Alpha;
                 foreach (Player player in Player.players)

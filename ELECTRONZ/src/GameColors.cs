@@ -34,7 +34,7 @@ namespace ELECTRONZ
         /// </summary>
         public static Color GetNextColor(Color color)
         {
-            color.A = (byte)255;
+            color.A = 255;
             if (color.Equals(GameColors.Red)) return GameColors.Green;
             if (color.Equals(GameColors.Green)) return GameColors.Blue;
             if (color.Equals(GameColors.Blue)) return GameColors.Gold;

@@ -68,7 +68,7 @@ namespace ELECTRONZ
                     if (sprite.Name == "ScoreBox" || (Controller != null && sprite.Name == (int)Controller.PlayerIndex.Value + 1 + ""))
                         sprite.tintColor = value;
                     else
-                        sprite.tintColor = new Color(sprite.tintColor, (byte)value.A);
+                        sprite.tintColor = new Color(sprite.tintColor, value.A);
                 }
             }
         }

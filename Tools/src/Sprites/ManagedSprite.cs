@@ -117,12 +117,11 @@ namespace Tools.Sprites {
         /// </summary>
         public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch) {
             if (texture.IsLoaded) {
-                Texture2D tex = Texture;
                 if (spriteEffect == null) {
                     spriteBatch.Begin();
                     // The tint's own alpha is multiplied by the screen alpha; e.g. tint alpha 255
                     // with ScreenAlpha 0.5 draws at half opacity.
-                    spriteBatch.Draw(tex, Position, null, new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
+                    spriteBatch.Draw(Texture, Position, null, new Color(tintColor, tintColor.A / 255f * ScreenAlpha),
                                      0f, origin, scale, SpriteEffects.None, 1f);
                     spriteBatch.End();
                 }
@@ -131,7 +130,7 @@ namespace Tools.Sprites {
                     // deferred one would draw at its End with its own shader.
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     spriteEffect.Begin(gameTime);
-                    spriteBatch.Draw(tex, Position, null, new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
+                    spriteBatch.Draw(Texture, Position, null, new Color(tintColor, tintColor.A / 255f * ScreenAlpha),
                                      0f, origin, scale, SpriteEffects.None, 1f);
                     spriteBatch.End();
                     spriteEffect.End();
@@ -177,21 +176,20 @@ namespace Tools.Sprites {
         }
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch) {
             if (texture.IsLoaded) {
-                Texture2D tex = Texture;
                 if (spriteEffect == null) {
                     spriteBatch.Begin();
                     // Drawing into a destination rectangle sizes the sprite by Height rather than
                     // by scale.
-                    spriteBatch.Draw(tex, new Rectangle((int)Position.X, (int)Position.Y, (int)Height, (int)Height), null,
-                                     new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
+                    spriteBatch.Draw(Texture, new Rectangle((int)Position.X, (int)Position.Y, (int)Height, (int)Height), null,
+                                     new Color(tintColor, tintColor.A / 255f * ScreenAlpha),
                                      0f, origin, SpriteEffects.None, 1f);
                     spriteBatch.End();
                 }
                 else {
                     spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     spriteEffect.Begin(gameTime);
-                    spriteBatch.Draw(tex, new Rectangle((int)Position.X, (int)Position.Y, (int)Height, (int)Height), null,
-                                     new Color(tintColor, tintColor.A / (float)255 * ScreenAlpha),
+                    spriteBatch.Draw(Texture, new Rectangle((int)Position.X, (int)Position.Y, (int)Height, (int)Height), null,
+                                     new Color(tintColor, tintColor.A / 255f * ScreenAlpha),
                                      0f, origin, SpriteEffects.None, 1f);
                     spriteBatch.End();
                     spriteEffect.End();
