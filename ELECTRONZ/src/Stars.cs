@@ -73,8 +73,8 @@ namespace ELECTRONZ
          private void Draw(Effect effect) {
              // Fill mode and point size are global device state. They are saved and restored so
              // that later draws are not rendered as points.
-             FillMode cfm = GraphicsDevice.RenderState.FillMode;
-             float cpsm = GraphicsDevice.RenderState.PointSizeMin;
+             FillMode savedFillMode = GraphicsDevice.RenderState.FillMode;
+             float savedPointSizeMin = GraphicsDevice.RenderState.PointSizeMin;
              GraphicsDevice.RenderState.FillMode = FillMode.Point;
              GraphicsDevice.RenderState.PointSizeMin = 1;
              GraphicsDevice.VertexDeclaration = vertexDeclaration;
@@ -86,8 +86,8 @@ namespace ELECTRONZ
                  pass.End();
              }
              effect.End();
-             GraphicsDevice.RenderState.FillMode = cfm;
-             GraphicsDevice.RenderState.PointSizeMin = cpsm;
+             GraphicsDevice.RenderState.FillMode = savedFillMode;
+             GraphicsDevice.RenderState.PointSizeMin = savedPointSizeMin;
          }
     }
 }

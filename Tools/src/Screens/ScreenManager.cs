@@ -90,45 +90,45 @@ namespace Tools.Screens
                 }
             }
             // Fading
-            int ptr_CurrentScreenFading = -1;
+            int fadingIndex = -1;
             // Picks one screen to animate per frame, by priority: Leaving first, then FadeOut,
             // Covering, FadeIn; within a pass the topmost match wins, so only that screen's alpha
             // moves this frame.
-            for (int i = 0; i < 4 && ptr_CurrentScreenFading < 0; i++)
+            for (int i = 0; i < 4 && fadingIndex < 0; i++)
             {
-                for (int j = ScreenStack.Count - 1; j >= 0 && ptr_CurrentScreenFading < 0; j--)
+                for (int j = ScreenStack.Count - 1; j >= 0 && fadingIndex < 0; j--)
                 {
                     switch (i)
                     {
                         case 0:
-                            ptr_CurrentScreenFading = ScreenStack[j].fadingEffect == FadeEffect.Leaving ? j : ptr_CurrentScreenFading;
+                            fadingIndex = ScreenStack[j].fadingEffect == FadeEffect.Leaving ? j : fadingIndex;
                             break;
                         case 1:
-                            ptr_CurrentScreenFading = ScreenStack[j].fadingEffect == FadeEffect.FadeOut ? j : ptr_CurrentScreenFading;
+                            fadingIndex = ScreenStack[j].fadingEffect == FadeEffect.FadeOut ? j : fadingIndex;
                             break;
                         case 2:
-                            ptr_CurrentScreenFading = ScreenStack[j].fadingEffect == FadeEffect.Covering ? j : ptr_CurrentScreenFading;
+                            fadingIndex = ScreenStack[j].fadingEffect == FadeEffect.Covering ? j : fadingIndex;
                             break;
                         case 3:
-                            ptr_CurrentScreenFading = ScreenStack[j].fadingEffect == FadeEffect.FadeIn ? j : ptr_CurrentScreenFading;
+                            fadingIndex = ScreenStack[j].fadingEffect == FadeEffect.FadeIn ? j : fadingIndex;
                             break;
                     }
                 }
             }
-            if (ptr_CurrentScreenFading >= 0)
+            if (fadingIndex >= 0)
             {
                 // A covered screen stays faintly visible (MinAlphaDefault, .1 by default) only
                 // when the screen right above it is a splash screen; otherwise it fades fully to
                 // 0.
-                float MinAlpha = ptr_CurrentScreenFading != ScreenStack.Count - 1 && ScreenStack[ptr_CurrentScreenFading + 1].IsSplashScreen ? MinAlphaDefault : 0;
-                UpdateFade(gameTime, ptr_CurrentScreenFading, MinAlpha);
+                float MinAlpha = fadingIndex != ScreenStack.Count - 1 && ScreenStack[fadingIndex + 1].IsSplashScreen ? MinAlphaDefault : 0;
+                UpdateFade(gameTime, fadingIndex, MinAlpha);
             }
             base.Update(gameTime);
         }
 
-        private void UpdateFade(GameTime gameTime,int ptr_CurrentScreenFading, float MinAlpha)
+        private void UpdateFade(GameTime gameTime,int fadingIndex, float MinAlpha)
         {
-            Screen aboutToFade = ScreenStack[ptr_CurrentScreenFading];
+            Screen aboutToFade = ScreenStack[fadingIndex];
             switch (aboutToFade.fadingEffect)
             {
                 case FadeEffect.FadeOut:
@@ -144,11 +144,11 @@ namespace Tools.Screens
                             // unless it is leaving too, so a cleared stack keeps emptying top-down
                             // without reviving anything, and a screen under a switched one stays
                             // covered.
-                            if (ptr_CurrentScreenFading > 0 && ptr_CurrentScreenFading == ScreenStack.Count - 1 && ScreenStack[ptr_CurrentScreenFading - 1].fadingEffect != FadeEffect.Leaving)
+                            if (fadingIndex > 0 && fadingIndex == ScreenStack.Count - 1 && ScreenStack[fadingIndex - 1].fadingEffect != FadeEffect.Leaving)
                             {
-                                ScreenStack[ptr_CurrentScreenFading - 1].fadingEffect = FadeEffect.FadeIn;
+                                ScreenStack[fadingIndex - 1].fadingEffect = FadeEffect.FadeIn;
                             }
-                            ScreenStack.RemoveAt(ptr_CurrentScreenFading);
+                            ScreenStack.RemoveAt(fadingIndex);
                         }
                         else
                         {
@@ -157,9 +157,9 @@ namespace Tools.Screens
                             // in the stack as Invisible.
                             if (ScreenStack.Last() == aboutToFade)
                             {
-                                ScreenStack.RemoveAt(ptr_CurrentScreenFading);
+                                ScreenStack.RemoveAt(fadingIndex);
                             }
-                            if (ptr_CurrentScreenFading > 0)
+                            if (fadingIndex > 0)
                             {
                                 // Revives whatever is now on top, which after a removal is the
                                 // screen just below.
