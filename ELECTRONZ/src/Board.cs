@@ -132,7 +132,7 @@ namespace ELECTRONZ
                 {
                     lineWidth++;
                 }
-                if (c == 32) //  another line seperator
+                if (c == ' ') //  another line seperator
                 {
                     // A separator starts a new row only at a multiple of the first line's length
                     // and when at least one full row remains, so a trailing space adds no row.
@@ -158,17 +158,17 @@ namespace ELECTRONZ
                 {
                     // Rows are stored flat; every row is assumed to be exactly width characters
                     // long.
-                    int car = boardInts[j * width + i];
-                    switch (car)
+                    int cellChar = boardInts[j * width + i];
+                    switch (cellChar)
                     {
-                        case 72: /* H */
-                        case 104: /* h */
+                        case 'H':
+                        case 'h':
                             cells[i, j] = new Cell(this, i, j, Cell.Styles.BlackHole);
                             // Holes and blocks keep their fixed style and skip the neighbour
                             // count.
                             continue;   // skip remaining code
-                        case 66: /* B */
-                        case 98: /* b */
+                        case 'B':
+                        case 'b':
                             cells[i, j] = new Cell(this, i, j, Cell.Styles.Block);
                             continue;   // skip remaining code
                     }
