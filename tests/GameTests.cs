@@ -7,7 +7,7 @@ using Xunit;
 using static Tests.GameRun;
 
 namespace Tests {
-    /// <summary>Jobs 1 to 12, each run from the game's start with commands on standard input.</summary>
+    /// <summary>The game, each case run from its start with commands on standard input.</summary>
     public class GameTests {
         [Fact]
         public void StartFadesTheWelcomeScreenInAndCyclesTitleHowToCredits() {

@@ -45,7 +45,7 @@ namespace Tests {
         internal static string Invariant(FormattableString text) { return text.ToString(CultureInfo.InvariantCulture); }
     }
 
-    /// <summary>Jobs 13 to 17: the Tools library's controller, screens, textures, sprites and effects.</summary>
+    /// <summary>The Tools library's controller, screens, textures, sprites and effects.</summary>
     public class ToolsTests {
         [Fact]
         public void APadControllerReportsPressEdgesTimesAndAnalogPower() {
